@@ -14,7 +14,7 @@ namespace NortaZo {
         /// Form initialization
         /// </summary>
         /// <param name="window"></param>
-        public SettingsFrm(MainForm window)
+        public SettingsFrm(Form window)
         {
             //
             // Required for Windows Form Designer support

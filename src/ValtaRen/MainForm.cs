@@ -7,6 +7,7 @@ using NortaZo;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Threading;
+using iomem = EVOLIS.IOMEM;
 
 
 namespace ValtaRen
@@ -315,13 +316,13 @@ namespace ValtaRen
 				{
 					// Get settings for the "prepare" option
 					Settings sfile = new Settings();
-					// The stored value decides the action: null asks the user, "0" refuses and
-					// ejects, and "1" formats without asking. Formatting is only offered for
-					// NfcTagType4 tags.
-					String s = sfile.readRegister("Prepare");
+					// The stored value decides the action: null, "" and "Ask" ask the user, "Never"
+					// refuses and ejects, and "Always" formats without asking. Formatting is only
+					// offered for NfcTagType4 tags.
+					String s = sfile.ReadRegister("Prepare");
 
-					// If this value is not set, ask the user his preference
-					if (s == null)
+					// If this value is not set, or set to ask, ask the user his preference
+					if (s == null || s.Equals("") || s.Equals("Ask"))
 					{
 						ConfirmationForm cForm = new ConfirmationForm();
 						cForm.MainForm = this;
@@ -352,7 +353,7 @@ namespace ValtaRen
 					else
 					{
 						// Don't format: return without formatting
-						if (s.Equals("0"))
+						if (s.Equals("Never"))
 						{
 							add_log_text("Default behaviour chosen by the user: don't prepare a card which doesn't have CC bytes set.");
 							MessageBox.Show("The tag is not prepared.\r\nYour current settings do not allow formatting and encoding a non-prepared tag.", "Non-prepared Tag", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
@@ -365,7 +366,7 @@ namespace ValtaRen
 							return;
 						}
 						// Format default value: format then encode the card
-						else if (s.Equals("1") && (NFCTag is NfcTagType4))
+						else if (s.Equals("Always") && (NFCTag is NfcTagType4))
 						{
 							FormatDesFire(NFCTag);
 							return;
@@ -421,12 +422,12 @@ namespace ValtaRen
 			{
 
 				Settings sfile = new Settings();
-				// The stored value decides the action: null asks the user, "0" refuses and ejects,
-				// and "1" overwrites without asking.
-				String s = sfile.readRegister("Overwrite");
+				// The stored value decides the action: null, "" and "Ask" ask the user, "Never"
+				// refuses and ejects, and "Always" overwrites without asking.
+				String s = sfile.ReadRegister("Overwrite");
 
-				// If this value is not set, ask the user
-				if (s == null)
+				// If this value is not set, or set to ask, ask the user
+				if (s == null || s.Equals("") || s.Equals("Ask"))
 				{
 					ConfirmationForm cForm = new ConfirmationForm();
 					cForm.MainForm = this;
@@ -457,7 +458,7 @@ namespace ValtaRen
 				else
 				{
 					// Don't overwrite the card: return without encoding
-					if (s.Equals("0"))
+					if (s.Equals("Never"))
 					{
 						add_log_text("Default behaviour chosen by the user: don't overwrite a non-empty card.");
 						MessageBox.Show("Card is not empty.\r\n Your current settings do not allow overwriting a non-empty card.", "Non-empty Tag", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
@@ -471,7 +472,7 @@ namespace ValtaRen
 						return;
 					}
 					// Overwrite automatically: encode the card
-					else if (s.Equals("1"))
+					else if (s.Equals("Always"))
 					{
 						Encode_VCard();
 					}
