@@ -2,7 +2,8 @@
  * Stand-in for the printer vendor's native iomem.dll (not this project's code; see the README).
  * It plays a card printer with a feeder and a built-in encoder, keeping its state in a folder:
  * $EVOLIS_STUB, else ./evolis-stub. Cards are files: feeder/ holds the cards waiting (taken in
- * name order), encoder/ the card under the encoder, hopper/ the ejected ones.
+ * name order), encoder/ the card under the encoder, hopper/ the ejected ones. Printing goes to
+ * CUPS, not here: a printed card stays under the encoder until the next Sic or Se moves it out.
  * Only the entry points that EVOLIS.IOMEM calls; Mono maps their decorated names (EVOLIS.dll.config).
  */
 #include <dirent.h>
@@ -81,9 +82,11 @@ int WritePebble(void *handle, const char *command, int length) {
     const char *answer;
     if (strcmp(cmd, "Rlr;f") == 0)
         answer = first_card("feeder", name, sizeof name) ? "CARD" : "NO CARD";
-    else if (strcmp(cmd, "Sic") == 0)
-        answer = first_card("encoder", name, sizeof name) ? "ERROR CARD UNDER ENCODER"
-               : move_card("feeder", "encoder") ? "OK" : "ERROR NO CARD IN FEEDER";
+    else if (strcmp(cmd, "Sic") == 0) {
+        /* A card still under the encoder has been printed: it goes out before the next one comes in. */
+        move_card("encoder", "hopper");
+        answer = move_card("feeder", "encoder") ? "OK" : "ERROR NO CARD IN FEEDER";
+    }
     else if (strcmp(cmd, "Se") == 0)
         answer = move_card("encoder", "hopper") ? "OK" : "ERROR NO CARD UNDER ENCODER";
     else if (strcmp(cmd, "Rfv") == 0)
