@@ -154,7 +154,7 @@ namespace Tests
                 if (!dialog.Modal || !dialog.Visible || !answered.Add(dialog)) continue;
                 FieldInfo message = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 Titles.Add(dialog.Text);
-                Texts.Add(message != null ? (string)message.GetValue(dialog) : string.Join("\n", All(dialog).OfType<Label>().Select(l => l.Text)));
+                Texts.Add(message != null ? (string)message.GetValue(dialog) : string.Join("\n", All(dialog).Where(c => c is Label || c is TextBox).Select(c => c.Text)));
                 DialogResult result = Answer(dialog);
                 if (result != DialogResult.None) dialog.DialogResult = result;
             }
