@@ -33,6 +33,7 @@ namespace SpringCardNFC
         protected bool formatted, formattable, locked;
         protected long capacity;
         private readonly bool readable;
+        private string problem;
 
         public List<Ndef> Content = new List<Ndef>();
 
@@ -62,33 +63,35 @@ namespace SpringCardNFC
         public bool IsFormatable() { return IsFormattable(); }
         public bool IsWritable() { return IsFormatted() && !IsLocked(); }
 
-        /// <summary>Reads the card's structure and records. False when the card is gone or its data is corrupt.</summary>
+        /// <summary>Reads the card's structure and records. False, with the problem, when the card is gone or its data is corrupt.</summary>
         protected bool Read()
         {
             formatted = formattable = locked = false;
             capacity = 0;
             Content = new List<Ndef>();
             byte[] memory = channel.ReadMemory();
-            if (memory == null)
-            {
-                Log("The card has been removed");
-                return false;
-            }
-            byte[] message = ReadMessage(memory);
+            problem = memory == null ? "The card has been removed" : null;
+            byte[] message = memory == null ? null : ReadMessage(memory);
             if (message == null)
             {
-                if (formatted) Log("The tag's data is not a valid NFC Forum structure");
-                return !formatted;
+                if (formatted) problem = "The tag's data is not a valid NFC Forum structure";
+                return problem == null;
             }
             List<Ndef> records = Ndef.Decode(message);
             if (records == null)
             {
-                Log("The tag's NDEF message is corrupt");
+                problem = "The tag's NDEF message is corrupt";
                 return false;
             }
             Content = records;
-            Log(GetType().Name + " recognized: " + records.Count + " record(s), capacity " + capacity + " bytes" + (locked ? ", read-only" : ""));
             return true;
+        }
+
+        /// <summary>Logs what the last read found.</summary>
+        private bool LogRead(bool read)
+        {
+            Log(!read ? problem : GetType().Name + (formatted ? " recognized: " + Content.Count + " record(s), capacity " + capacity + " bytes" + (locked ? ", read-only" : "") : " recognized, not formatted"));
+            return read;
         }
 
         /// <summary>Sets formatted, formattable, locked and capacity from the memory; the NDEF message, or null when there is none or it is corrupt.</summary>
@@ -145,11 +148,11 @@ namespace SpringCardNFC
             if (tag == null)
                 reason = "The card is not an NFC Forum tag";
             else if (!tag.readable)
-                reason = "The tag's data is corrupt";
+                reason = tag.problem;
             else if (tag is NfcTagType4Desfire && !tag.IsFormatted())
                 reason = desfireFormatable ? "DESFire card without the NFC Forum application" : "The card is not an NFC Forum tag";
             else
-                return true;
+                return tag.LogRead(true);
             Log(reason);
             tag = null;
             return false;
@@ -176,7 +179,7 @@ namespace SpringCardNFC
 
         public void BackgroundRecognize(BackgroundTerminated callback)
         {
-            new Thread(() => callback(Read())).Start();
+            new Thread(() => callback(LogRead(Read()))).Start();
         }
 
         public void BackgroundWrite(BackgroundTerminated callback)
