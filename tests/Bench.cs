@@ -43,10 +43,9 @@ namespace Tests
             timer.Start();
         }
 
-        public string Feeder(string name, byte[] card)
+        public void Feeder(byte[] card, params string[] names)
         {
-            File.WriteAllBytes(Path.Combine(Folder, "feeder", name), card);
-            return name;
+            foreach (string name in names) File.WriteAllBytes(Path.Combine(Folder, "feeder", name), card);
         }
 
         public byte[] Card(string place, string name)
@@ -80,11 +79,11 @@ namespace Tests
             }
         }
 
-        /// <summary>Runs a click that goes on in the background, until the dialog with that title has been answered.</summary>
-        public void RunUntil(string title, Action click, int seconds = 60)
+        /// <summary>Presses Encode and Print, and waits until the dialog with that title has been answered.</summary>
+        public void Encode(Form window, string title = "Feeder empty")
         {
-            click();
-            Until(() => Titles.Contains(title), seconds);
+            Press(window, "bPrintAndEncode");
+            Until(() => Titles.Contains(title));
         }
 
         public static void Fill(Form window, string field, string text)

@@ -13,8 +13,7 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder("01.ntag", new byte[64]);
-                bench.Feeder("02.ntag", new byte[64]);
+                bench.Feeder(new byte[64], "01.ntag", "02.ntag");
                 Assert.Equal("CARD", IOMEM.get_printer_answer("Evolis", "Rlr;f"));
                 Assert.Equal(0, IOMEM.send_command("Evolis", "Sic"));
                 Assert.Equal(new[] { "01.ntag" }, bench.Cards("encoder"));

@@ -30,7 +30,7 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder("01.ntag", new byte[64]);
+                bench.Feeder(new byte[64], "01.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Press(window, "cardInsertToolStripMenuItem");
                 Assert.Equal(new[] { "01.ntag" }, bench.Cards("encoder"));
@@ -64,13 +64,13 @@ namespace Tests
             {
                 string pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
                 int printed = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs).Length : 0;
-                bench.Feeder("01.ntag", Bench.FormattedType2(1024));
+                bench.Feeder(Bench.FormattedType2(1024), "01.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "First_name", "Ada");
                 Bench.Fill(window, "Family_name", "Lovelace");
                 Bench.Fill(window, "Company", "Analytical Engines");
                 Bench.Fill(window, "Email", "ada@example.org");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Select the reader", "Feeder empty" }, bench.Titles);
                 string vcard = Bench.VCard(Bench.Type2Message(bench.Card("encoder", "01.ntag")));
                 Assert.StartsWith("BEGIN:VCARD\r\n", vcard);
@@ -86,7 +86,7 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder("01.ntag", Bench.FormattedType2(1024));
+                bench.Feeder(Bench.FormattedType2(1024), "01.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Press(window, "bPrintAndEncode");
                 Assert.Equal("Error on VCard", bench.Titles.Last());
@@ -99,14 +99,12 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder("01.ntag", new byte[64]);
-                bench.Feeder("02.ntag", new byte[64]);
-                bench.Feeder("03.ntag", new byte[64]);
+                bench.Feeder(new byte[64], "01.ntag", "02.ntag", "03.ntag");
                 int asked = 0;
                 bench.Answer = f => f.Text != "Format the card ?" ? Bench.Press(f, "OK") : asked++ == 0 ? DialogResult.OK : Bench.Remember(f, DialogResult.Cancel);
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "Family_name", "Lovelace");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Select the reader", "Format the card ?", "This Tag is too small", "Format the card ?", "Non-prepared Tag", "Feeder empty" }, bench.Titles);
                 Assert.Equal(new byte[] { 0xE1, 0x10, 0x06, 0x00, 0x03, 0x00, 0xFE }, bench.Card("hopper", "01.ntag").Skip(12).Take(7));
                 Assert.All(new[] { "02.ntag", "03.ntag" }, card => Assert.Equal(new byte[64], bench.Card("hopper", card)));
@@ -119,12 +117,11 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder("01.desfire", new byte[64]);
-                bench.Feeder("02.ntag", new byte[64]);
+                bench.Feeder(new byte[64], "01.desfire", "02.ntag");
                 bench.Answer = f => f.Text == "Format the card ?" ? Bench.Remember(f, DialogResult.OK) : Bench.Press(f, f.Text == "Format a DESFire card" ? "Format" : "OK");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "Family_name", "Lovelace");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Select the reader", "Format the card ?", "Format a DESFire card", "This Tag is too small", "This Tag is too small", "Feeder empty" }, bench.Titles);
                 Assert.Equal(new byte[] { 0x00, 0x0F, 0x20, 0x00, 0x3B, 0x00, 0x34, 0x04, 0x06, 0xE1, 0x04, 0x00, 49, 0x00, 0x00, 0x00, 0x00 }, bench.Card("hopper", "01.desfire").Take(17));
                 Assert.Equal(0xE1, bench.Card("hopper", "02.ntag")[12]);
@@ -138,14 +135,12 @@ namespace Tests
             using (Bench bench = new Bench())
             {
                 byte[] used = Bench.FormattedType2(64, message: Bench.TextMessage("old"));
-                bench.Feeder("01.ntag", used);
-                bench.Feeder("02.ntag", used);
-                bench.Feeder("03.ntag", used);
+                bench.Feeder(used, "01.ntag", "02.ntag", "03.ntag");
                 int asked = 0;
                 bench.Answer = f => f.Text != "Overwrite the card's content ?" ? Bench.Press(f, "OK") : asked++ == 0 ? DialogResult.Cancel : Bench.Remember(f, DialogResult.OK);
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "Family_name", "Lovelace");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Select the reader", "Overwrite the card's content ?", "Overwrite the card's content ?", "This Tag is too small", "This Tag is too small", "Feeder empty" }, bench.Titles);
                 Assert.Equal(used, bench.Card("hopper", "01.ntag"));
                 Assert.Equal("Always", Bench.Setting("Overwrite"));
@@ -157,12 +152,12 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder("01.ntag", Bench.FormattedType2(1024, access: 0x0F));
-                bench.Feeder("02.mifare", new byte[64]);
-                bench.Feeder("03.ntag", Bench.Type2(64, new byte[] { 0x12, 0x34, 0x56, 0x78 }));
+                bench.Feeder(Bench.FormattedType2(1024, access: 0x0F), "01.ntag");
+                bench.Feeder(new byte[64], "02.mifare");
+                bench.Feeder(Bench.Type2(64, new byte[] { 0x12, 0x34, 0x56, 0x78 }), "03.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "Family_name", "Lovelace");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Select the reader", "Locked tag", "Non-supported card", "Non-prepared Tag", "Feeder empty" }, bench.Titles);
                 Assert.Equal(new[] { "01.ntag", "02.mifare", "03.ntag" }, bench.Cards("hopper"));
             }
@@ -175,7 +170,7 @@ namespace Tests
             {
                 new NortaZo.Settings { Prepare = "Always", Overwrite = "Ask" }.Save();
                 byte[] used = Bench.FormattedType2(1024, message: Bench.TextMessage("old"));
-                bench.Feeder("01.ntag", used);
+                bench.Feeder(used, "01.ntag");
                 string shown = null;
                 bench.Answer = f =>
                 {
@@ -190,7 +185,7 @@ namespace Tests
                 Assert.Equal("1,2", shown);
                 Assert.Equal("Never", Bench.Setting("Overwrite"));
                 Bench.Fill(window, "Family_name", "Lovelace");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Non-empty Tag", "Feeder empty" }, bench.Titles.Skip(2));
                 Assert.Equal(used, bench.Card("hopper", "01.ntag"));
             }

@@ -34,12 +34,12 @@ namespace Tests
             {
                 string pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
                 int printed = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs).Length : 0;
-                bench.Feeder("01.ntag", Bench.FormattedType2(1024));
+                bench.Feeder(Bench.FormattedType2(1024), "01.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "First_name", "Grace");
                 Bench.Fill(window, "Family_name", "Hopper");
                 Bench.Fill(window, "Pro_Town", "Arlington");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Select the reader", "Feeder empty" }, bench.Titles);
                 string vcard = Bench.VCard(Bench.Type2Message(bench.Card("encoder", "01.ntag")));
                 Assert.Contains("\r\nN:Hopper;Grace\r\n", vcard);
@@ -53,9 +53,9 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder("01.ntag", Bench.FormattedType2(1024));
+                bench.Feeder(Bench.FormattedType2(1024), "01.ntag");
                 MainForm window = bench.Start<MainForm>();
-                bench.RunUntil("Error on VCard", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window, "Error on VCard");
                 bench.Until(() => bench.Cards("hopper").Length == 1);
             }
         }
@@ -65,12 +65,12 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                foreach (string card in new[] { "01", "02", "03" }) bench.Feeder(card + ".desfire", new byte[64]);
+                bench.Feeder(new byte[64], "01.desfire", "02.desfire", "03.desfire");
                 int asked = 0;
                 bench.Answer = f => f.Text == "Format the card ?" ? (asked++ == 0 ? DialogResult.Cancel : Bench.Remember(f, DialogResult.OK)) : Bench.Press(f, f.Text == "Format a DESFire card" ? "Format" : "OK");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "Family_name", "Hopper");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Format the card ?", "Format the card ?", "Format a DESFire card", "Error while encoding", "Format a DESFire card", "Error while encoding", "Feeder empty" }, bench.Titles.Skip(1));
                 Assert.Equal(new byte[64], bench.Card("hopper", "01.desfire"));
                 Assert.Equal(0xE1, bench.Card("hopper", "03.desfire")[9]);
@@ -84,12 +84,12 @@ namespace Tests
             using (Bench bench = new Bench())
             {
                 byte[] used = Bench.FormattedType2(64, message: Bench.TextMessage("old"));
-                foreach (string card in new[] { "01", "02", "03" }) bench.Feeder(card + ".ntag", used);
+                bench.Feeder(used, "01.ntag", "02.ntag", "03.ntag");
                 int asked = 0;
                 bench.Answer = f => f.Text != "Overwrite the card's content ?" ? Bench.Press(f, "OK") : asked++ == 0 ? DialogResult.OK : Bench.Remember(f, DialogResult.Cancel);
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "Family_name", "Hopper");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Overwrite the card's content ?", "Error while encoding", "Overwrite the card's content ?", "Non-empty Tag", "Feeder empty" }, bench.Titles.Skip(1));
                 Assert.All(bench.Cards("hopper"), card => Assert.Equal(used, bench.Card("hopper", card)));
                 Assert.Equal("Never", Bench.Setting("Overwrite"));
@@ -101,14 +101,14 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder("01.mifare", new byte[64]);
-                bench.Feeder("02.ntag", Bench.Type2(64, new byte[] { 0x12, 0x34, 0x56, 0x78 }));
-                bench.Feeder("03.ntag", Bench.FormattedType2(64, message: new byte[] { 0x11, 0x01, 0x00, 0x54 }));
-                bench.Feeder("04.ntag", Bench.FormattedType2(1024, access: 0x0F));
+                bench.Feeder(new byte[64], "01.mifare");
+                bench.Feeder(Bench.Type2(64, new byte[] { 0x12, 0x34, 0x56, 0x78 }), "02.ntag");
+                bench.Feeder(Bench.FormattedType2(64, message: new byte[] { 0x11, 0x01, 0x00, 0x54 }), "03.ntag");
+                bench.Feeder(Bench.FormattedType2(1024, access: 0x0F), "04.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "Family_name", "Hopper");
-                bench.RunUntil("Non compliant tag", () => Bench.Press(window, "bPrintAndEncode"));
-                bench.RunUntil("Card not_writable", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window, "Non compliant tag");
+                bench.Encode(window, "Card not_writable");
                 Assert.Equal(new[] { "Non-supported card", "Non-prepared Tag", "Non compliant tag", "Card not_writable" }, bench.Titles.Skip(1));
                 bench.Until(() => bench.Cards("hopper").Length == 4);
 
@@ -133,8 +133,8 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder("01.desfire", new byte[64]);
-                bench.Feeder("02.ntag", Bench.FormattedType2(64, message: Bench.TextMessage("old")));
+                bench.Feeder(new byte[64], "01.desfire");
+                bench.Feeder(Bench.FormattedType2(64, message: Bench.TextMessage("old")), "02.ntag");
                 string shown = null;
                 bench.Answer = f =>
                 {
@@ -149,7 +149,7 @@ namespace Tests
                 Bench.Press(window, "changeSettingsToolStripMenuItem");
                 Assert.Equal("2,2", shown);
                 Bench.Fill(window, "Family_name", "Hopper");
-                bench.RunUntil("Feeder empty", () => Bench.Press(window, "bPrintAndEncode"));
+                bench.Encode(window);
                 Assert.Equal(new[] { "Non-prepared Tag", "Error while encoding", "Feeder empty" }, bench.Titles.Skip(2));
                 Assert.Equal("Never", Bench.Setting("Prepare"));
                 Assert.Equal("Always", Bench.Setting("Overwrite"));
