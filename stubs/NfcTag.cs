@@ -97,7 +97,7 @@ namespace SpringCardNFC
         /// <summary>Sets formatted, formattable, locked and capacity from the memory; the NDEF message, or null when there is none or it is corrupt.</summary>
         protected abstract byte[] ReadMessage(byte[] memory);
 
-        /// <summary>The memory with the message in place, or null when it does not fit.</summary>
+        /// <summary>The memory with the message in place (Write has checked that it fits).</summary>
         protected abstract byte[] WriteMessage(byte[] memory, byte[] message);
 
         /// <summary>The memory with the empty NDEF structure, or null when the card cannot be formatted.</summary>
