@@ -27,6 +27,8 @@ namespace Tests
         /// <summary>Answers a dialog: a result to set, or None when the answer clicked a button itself.</summary>
         public Func<Form, DialogResult> Answer = f => Press(f, "OK");
 
+        private static readonly string Pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
+        private readonly int printed = PdfCount();
         private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
         private readonly HashSet<Form> answered = new HashSet<Form>();
         private readonly List<Form> windows = new List<Form>();
@@ -84,6 +86,17 @@ namespace Tests
         {
             Press(window, "bPrintAndEncode");
             Until(() => Titles.Contains(title));
+        }
+
+        /// <summary>Waits for the card printer's (cups-pdf's) PDF of a card printed since the bench was made.</summary>
+        public void UntilPrinted()
+        {
+            Until(() => PdfCount() > printed, 20);
+        }
+
+        private static int PdfCount()
+        {
+            return Directory.Exists(Pdfs) ? Directory.GetFiles(Pdfs).Length : 0;
         }
 
         public static void Fill(Form window, string field, string text)

@@ -62,8 +62,6 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                string pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
-                int printed = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs).Length : 0;
                 bench.Feeder(Bench.FormattedType2(1024), "01.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "First_name", "Ada");
@@ -77,7 +75,7 @@ namespace Tests
                 Assert.Contains("\r\nN:Lovelace;Ada\r\n", vcard);
                 Assert.Contains("\r\nORG:Analytical Engines\r\n", vcard);
                 Assert.Contains("\r\nEMAIL;TYPE=INTERNET:ada@example.org\r\n", vcard);
-                bench.Until(() => Directory.Exists(pdfs) && Directory.GetFiles(pdfs).Length > printed, 20);
+                bench.UntilPrinted();
             }
         }
 

@@ -32,8 +32,6 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                string pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
-                int printed = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs).Length : 0;
                 bench.Feeder(Bench.FormattedType2(1024), "01.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "First_name", "Grace");
@@ -44,7 +42,7 @@ namespace Tests
                 string vcard = Bench.VCard(Bench.Type2Message(bench.Card("encoder", "01.ntag")));
                 Assert.Contains("\r\nN:Hopper;Grace\r\n", vcard);
                 Assert.Contains("\r\nADR;TYPE=WORK:;;;Arlington;;;\r\n", vcard);
-                bench.Until(() => Directory.Exists(pdfs) && Directory.GetFiles(pdfs).Length > printed, 20);
+                bench.UntilPrinted();
             }
         }
 
