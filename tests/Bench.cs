@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -133,6 +134,12 @@ namespace Tests
         {
             ((CheckBox)dialog.Controls["cbRemember"]).Checked = true;
             return answer;
+        }
+
+        /// <summary>The printer that a main window's card document prints on.</summary>
+        public static string PrintsOn(Form window)
+        {
+            return ((PrintDocument)window.GetType().GetField("docToPrint", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window)).PrinterSettings.PrinterName;
         }
 
         public static string Setting(string name)

@@ -19,8 +19,9 @@ namespace Tests
                 Assert.Equal("SpringCard CrazyWriter Contactless 0", window.Controls["lReader"].Text);
                 Assert.Equal("Evolis", window.Controls["lPrinter"].Text);
                 Assert.Equal("Evolis", Bench.Setting("Printer"));
+                new NortaZo.Settings { Printer = "Other" }.Save();
                 int dialogs = bench.Titles.Count;
-                bench.Start<MainForm>();
+                Assert.Equal("Other", Bench.PrintsOn(bench.Start<MainForm>()));
                 Assert.Equal(dialogs + 1, bench.Titles.Count);
             }
         }

@@ -160,16 +160,17 @@ namespace Tests
             using (Bench bench = new Bench())
             {
                 File.WriteAllBytes(Path.Combine(bench.Folder, "encoder", "01.ntag"), new byte[64]);
+                new NortaZo.Settings { Printer = "Other" }.Save();
                 MainForm window = bench.Start<MainForm>();
+                Assert.Equal("Other", Bench.PrintsOn(window));
                 Bench.Press(window, "ejectToolStripMenuItem");
                 Assert.Equal(new[] { "01.ntag" }, bench.Cards("hopper"));
                 Bench.Press(window, "firmwareVersionToolStripMenuItem");
-                Assert.Equal("Printer: Evolis\r\nFirmware Version: Printer stand-in 1.0", bench.Texts.Last());
+                Assert.Equal("Printer: Other\r\nFirmware Version: Printer stand-in 1.0", bench.Texts.Last());
                 Bench.Press(window, "aboutToolStripMenuItem");
                 Assert.Contains("Printer firmware version: Printer stand-in 1.0", bench.Texts.Last());
                 Bench.ClickOn(window, "lReader");
                 Assert.Equal("Select the reader", bench.Titles.Last());
-                new NortaZo.Settings { Printer = "Other" }.Save();
                 Bench.ClickOn(window, "lPrinter");
                 Assert.Equal("Evolis", Bench.Setting("Printer"));
                 Environment.SetEnvironmentVariable("EVOLIS_STUB", bench.Folder + "-gone");

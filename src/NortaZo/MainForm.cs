@@ -813,6 +813,7 @@ namespace NortaZo {
             // The chosen printer is saved to Settings so MainFormShown can reuse it at the next
             // start.
             Printer = printerName;
+            docToPrint.PrinterSettings.PrinterName = printerName;
             lPrinter.Text = printerName;
             Settings s = new Settings();
             s.Printer = printerName;

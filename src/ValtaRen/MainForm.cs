@@ -903,6 +903,7 @@ namespace ValtaRen
 		public void setPrinter(string printerName)
 		{
 			Printer = printerName;
+			docToPrint.PrinterSettings.PrinterName = printerName;
 			lPrinter.Text = printerName;
 
 			// Record the printer name
