@@ -89,10 +89,10 @@ namespace Tests
             Until(() => Titles.Contains(title));
         }
 
-        /// <summary>Waits for the card printer's (cups-pdf's) PDF of a card printed since the bench was made.</summary>
-        public void UntilPrinted()
+        /// <summary>Waits for the card printer's (cups-pdf's) PDFs of that many cards printed since the bench was made.</summary>
+        public void UntilPrinted(int cards = 1)
         {
-            Until(() => PdfCount() > printed, 20);
+            Until(() => PdfCount() >= printed + cards, 20);
         }
 
         private static int PdfCount()
@@ -136,10 +136,23 @@ namespace Tests
             return answer;
         }
 
+        /// <summary>A main window's card document.</summary>
+        public static PrintDocument Document(Form window)
+        {
+            return (PrintDocument)window.GetType().GetField("docToPrint", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+        }
+
         /// <summary>The printer that a main window's card document prints on.</summary>
         public static string PrintsOn(Form window)
         {
-            return ((PrintDocument)window.GetType().GetField("docToPrint", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window)).PrinterSettings.PrinterName;
+            return Document(window).PrinterSettings.PrinterName;
+        }
+
+        /// <summary>The handlers that lay out a page of a main window's card document.</summary>
+        public static Delegate[] PageLayouts(Form window)
+        {
+            FieldInfo handlers = typeof(PrintDocument).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).First(f => f.FieldType == typeof(PrintPageEventHandler));
+            return ((Delegate)handlers.GetValue(Document(window))).GetInvocationList();
         }
 
         public static string Setting(string name)

@@ -63,20 +63,28 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder(Bench.FormattedType2(1024), "01.ntag");
+                bench.Feeder(Bench.FormattedType2(1024), "01.ntag", "02.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "First_name", "Ada");
                 Bench.Fill(window, "Family_name", "Lovelace");
                 Bench.Fill(window, "Company", "Analytical Engines");
                 Bench.Fill(window, "Email", "ada@example.org");
-                bench.Encode(window);
+                Bench.Press(window, "bPrintAndEncode");
+                bench.UntilPrinted();
+                // While the first card prints, the window answers and Encode and Print feeds no card.
+                Assert.Equal(new[] { "Select the reader" }, bench.Titles);
+                Bench.Press(window, "bPrintAndEncode");
+                Assert.Equal(new[] { "02.ntag" }, bench.Cards("feeder"));
+                bench.Until(() => bench.Titles.Contains("Feeder empty"));
                 Assert.Equal(new[] { "Select the reader", "Feeder empty" }, bench.Titles);
-                string vcard = Bench.VCard(Bench.Type2Message(bench.Card("encoder", "01.ntag")));
+                Assert.Equal(bench.Card("hopper", "01.ntag"), bench.Card("encoder", "02.ntag"));
+                string vcard = Bench.VCard(Bench.Type2Message(bench.Card("encoder", "02.ntag")));
                 Assert.StartsWith("BEGIN:VCARD\r\n", vcard);
                 Assert.Contains("\r\nN:Lovelace;Ada\r\n", vcard);
                 Assert.Contains("\r\nORG:Analytical Engines\r\n", vcard);
                 Assert.Contains("\r\nEMAIL;TYPE=INTERNET:ada@example.org\r\n", vcard);
-                bench.UntilPrinted();
+                bench.UntilPrinted(2);
+                Assert.Single(Bench.PageLayouts(window));
             }
         }
 

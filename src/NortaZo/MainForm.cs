@@ -22,8 +22,9 @@ namespace NortaZo {
         SpringCardPCSC.SCardChannel scard = null;
         SpringCardNFC.NfcTag nfc_tag = null;
         /// <summary>
-        /// True while a card channel is open and being analysed or written. Launch_encoding_process
-        /// refuses to start a second analysis while it is set.
+        /// True while a card channel is open and being analysed or written, and while the card
+        /// prints. Encode and Print feeds no card and Launch_encoding_process refuses to start a
+        /// second analysis while it is set.
         /// </summary>
         bool processing_card = false;
         /// <summary>
@@ -158,8 +159,9 @@ namespace NortaZo {
 */
 
         private void BPrintAndEncodeClick(object sender, EventArgs e) {
-            // Nothing touches the printer unless the form content passes validation.
-            if(VCardControl.ValidateUserContent()) take_another_card();
+            // Nothing touches the printer unless the form content passes validation, and no card is
+            // fed while another one is still being processed (written, then printed).
+            if(!processing_card && VCardControl.ValidateUserContent()) take_another_card();
         }
 /*
  * Checks feeder has cards and positions a card under the encoder
@@ -167,15 +169,16 @@ namespace NortaZo {
  */
 
         void take_another_card() {
+            // The previous card's processing ends here, before the feeder check, so the guard in
+            // Launch_encoding_process never blocks a freshly loaded card and an empty feeder
+            // leaves Encode and Print free.
+            processing_card = false;
             // The feeder is checked before each card. An empty feeder is the normal end of the
             // take_another_card loop.
             if(!check_card_in_feeder()) {
                 MessageBox.Show("No more card in feeder", "Feeder empty", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
-            // Cleared before a new card is positioned, so the guard in Launch_encoding_process
-            // never blocks a freshly loaded card.
-            processing_card = false;
 
             if(position_card_under_encoder() != ReturnOk) {
                 MessageBox.Show("Error while loading card", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -212,7 +215,9 @@ namespace NortaZo {
             // Then, analyze the card
             processing_card = true;
             String reason;
-            // A fresh channel is opened for each card. Recognition needs a connected channel.
+            // A fresh channel is opened for each card, once the previous one is released.
+            // Recognition needs a connected channel.
+            if(scard != null) scard.Disconnect();
             scard = new SCardChannel(reader);
             if(!scard.Connect()) {
                 SystemConsole.Verbose("Can't connected to the card");
@@ -382,6 +387,7 @@ namespace NortaZo {
                 processing_card = true;
                 Trace.WriteLine("DESFire EV1: Format OK");
                 String reason;
+                scard.Disconnect();
                 scard = new SCardChannel(reader);
                 if(!scard.Connect()) {
                     SystemConsole.Verbose("Can't connected to the card");
@@ -475,8 +481,9 @@ namespace NortaZo {
                     return;
                 }
 
-                // The write runs off the UI thread so the window stays responsive. The result
-                // comes back through onTagWritten.
+                // The write runs off the UI thread so the window stays responsive. The card is being
+                // processed until the result comes back through onTagWritten.
+                processing_card = true;
                 cardthread = new Thread(card_write_proc);
                 cardthread.Start(nfc_tag);
             }
@@ -504,7 +511,7 @@ namespace NortaZo {
                 this.BeginInvoke(new onTagWrittenInvoker(onTagWritten), new object[] { res });
                 return;
             }
-            // The write has finished either way, so the card is no longer being processed.
+            // The write has finished either way. A written card is processed again while it prints.
             processing_card = false;
             if(!res) {
                 MessageBox.Show("Encoding has not been performed", "Error while encoding", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -544,7 +551,7 @@ namespace NortaZo {
             // Centers the block vertically on the card. With a block height of 50, y = -(216 - 50)
             // / 2 - 50 = -133.
             Single yPosOfNameL = -(CardWidth - height) / 2 - height;
-            Single yPosOfJobTitleL = yPosOfNameL + jobstringsize.Height + spaceBetweenCenterLines;
+            Single yPosOfJobTitleL = yPosOfNameL + namestringsize.Height + spaceBetweenCenterLines;
 
             String company = rtd.Company.ToUpper();
             SizeF companystringsize = e.Graphics.MeasureString(company, JobTitleFont);
@@ -626,7 +633,7 @@ namespace NortaZo {
                         // if picture is too small in width offset to center in both axis x and y
                     }
                     else if(img.Height > img.Width) {
-                        Photo_xOffset = CardHeight - border - img.Width + (img.Height - img.Width) / 2;
+                        Photo_xOffset = CardHeight - border - img.Width - (img.Height - img.Width) / 2;
                         Photo_yOffset = -CardWidth + border;
                     }
                 }
@@ -697,28 +704,45 @@ namespace NortaZo {
             e.Graphics.DrawString(company, JobTitleFont, Brushes.Black, xPosOfCompany, yPosOfCompany);
 
             e.HasMorePages = false;
+            NameFont.Dispose();
+            JobTitleFont.Dispose();
+            ContactFont.Dispose();
+            AddFont.Dispose();
+            if(img != null) img.Dispose();
+            if(base64img != null) base64img.Dispose();
         }
         /// <summary>
-        /// Prints the card, then blocks the UI thread for at least 20 s. It then polls the printer
-        /// with "Rfv" once a second, up to 40 times, and feeds the next card on the first ReturnOk
-        /// reply.
+        /// Prints the card, then waits at least 20 s on a background thread, so the window keeps
+        /// responding. It then polls the printer with "Rfv" once a second, up to 40 times, and
+        /// feeds the next card on the UI thread on the first ReturnOk reply. The card is being
+        /// processed until then.
         /// </summary>
         void print() {
             Trace.WriteLine("---------------- Printing ----------------");
-            // A handler is added on every call to the same PrintDocument.
+            // The handler is removed before it is added, so each page is laid out once however
+            // many cards the same PrintDocument has printed.
+            docToPrint.PrintPage -= new PrintPageEventHandler(formatBusinessCard);
             docToPrint.PrintPage += new PrintPageEventHandler(formatBusinessCard);
             printDialog1.Document = docToPrint;
             docToPrint.Print();
-            Thread.Sleep(check_printing_complete);
-            for(int t = 0; t < 40; t += 1) {
-                int retcode = IOMEM.send_command(Printer, "Rfv");
-                if(retcode == ReturnOk) {
-                    take_another_card();
-                    return;
+            processing_card = true;
+            Thread wait = new Thread(delegate() {
+                Thread.Sleep(check_printing_complete);
+                for(int t = 0; t < 40; t += 1) {
+                    int retcode = IOMEM.send_command(Printer, "Rfv");
+                    if(retcode == ReturnOk) {
+                        this.BeginInvoke(new MethodInvoker(take_another_card));
+                        return;
+                    }
+                    Thread.Sleep(1000);
                 }
-                Thread.Sleep(1000);
-            }
-            MessageBox.Show("No response from the printer after 60 seconds", "No response", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                this.BeginInvoke(new MethodInvoker(delegate() {
+                    processing_card = false;
+                    MessageBox.Show("No response from the printer after 60 seconds", "No response", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }));
+            });
+            wait.IsBackground = true;
+            wait.Start();
         }
 
         public bool check_card_in_feeder() {
