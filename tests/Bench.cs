@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
@@ -153,6 +155,15 @@ namespace Tests
         {
             FieldInfo handlers = typeof(PrintDocument).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).First(f => f.FieldType == typeof(PrintPageEventHandler));
             return ((Delegate)handlers.GetValue(Document(window))).GetInvocationList();
+        }
+
+        /// <summary>Puts a picture in a main window's vCard form, as its Load photo button does.</summary>
+        public static void Photo(Form window, Image picture)
+        {
+            MemoryStream png = new MemoryStream();
+            picture.Save(png, ImageFormat.Png);
+            Control form = All(window).OfType<SpringCardNFC.RtdVCardControl>().First();
+            typeof(SpringCardNFC.RtdVCardControl).GetField("photo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, Convert.ToBase64String(png.ToArray()));
         }
 
         public static string Setting(string name)

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -32,17 +34,34 @@ namespace Tests
         {
             using (Bench bench = new Bench())
             {
-                bench.Feeder(Bench.FormattedType2(1024), "01.ntag");
+                bench.Feeder(Bench.FormattedType2(1024), "01.ntag", "02.ntag");
                 MainForm window = bench.Start<MainForm>();
                 Bench.Fill(window, "First_name", "Grace");
                 Bench.Fill(window, "Family_name", "Hopper");
                 Bench.Fill(window, "Pro_Town", "Arlington");
-                bench.Encode(window);
+                Bench.Press(window, "bPrintAndEncode");
+                bench.UntilPrinted();
+                // While the first card prints, the window answers and Encode and Print feeds no card.
+                Assert.Equal(new[] { "Select the reader" }, bench.Titles);
+                Bench.Press(window, "bPrintAndEncode");
+                Assert.Equal(new[] { "02.ntag" }, bench.Cards("feeder"));
+                Bitmap tall = new Bitmap(8, 16);
+                using (Graphics g = Graphics.FromImage(tall)) g.Clear(Color.Blue);
+                Bench.Photo(window, tall);
+                PreviewPrintController preview = new PreviewPrintController();
+                Bench.Document(window).PrintController = preview;
+                bench.Until(() => bench.Titles.Contains("Feeder empty"));
                 Assert.Equal(new[] { "Select the reader", "Feeder empty" }, bench.Titles);
-                string vcard = Bench.VCard(Bench.Type2Message(bench.Card("encoder", "01.ntag")));
+                string vcard = Bench.VCard(Bench.Type2Message(bench.Card("hopper", "01.ntag")));
                 Assert.Contains("\r\nN:Hopper;Grace\r\n", vcard);
                 Assert.Contains("\r\nADR;TYPE=WORK:;;;Arlington;;;\r\n", vcard);
-                bench.UntilPrinted();
+                Assert.Single(Bench.PageLayouts(window));
+
+                // The page is turned: the card's length runs down it. The tall photo sits centred in
+                // its 75-wide box, which ends 10 short of the card's 340 length: from 255 to 330.
+                Bitmap page = (Bitmap)preview.GetPreviewPageInfo().Single().Image;
+                int[] rows = Enumerable.Range(0, 400).Where(y => Enumerable.Range(0, 216).Any(x => page.GetPixel(x, y).ToArgb() == Color.Blue.ToArgb())).ToArray();
+                Assert.InRange(rows.First() - 255 - (330 - rows.Last()), -2, 2);
             }
         }
 

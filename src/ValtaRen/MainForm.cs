@@ -123,6 +123,9 @@ namespace ValtaRen
 
 		private void BPrintAndEncodeClick(object sender, EventArgs e)
 		{
+			// No card is fed while another one is still being processed (written, then printed).
+			if (processing_card)
+				return;
 			if (!check_card_in_feeder())
 			{
 				MessageBox.Show("No card in feeder, or wrong printer.", "Feeder empty", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -490,6 +493,7 @@ namespace ValtaRen
 			if (!NFCTag.IsWritable())
 			{
 				MessageBox.Show("The card is not writable.", "Card not_writable", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				processing_card = false;
 				// Eject the card
 				if (!eject_card())
 				{
@@ -505,8 +509,9 @@ namespace ValtaRen
 			VCardControl.ToNfcCard(card);
 			NFCTag.Content.Add(card);
 
-			// Effective writing
+			// Effective writing: the card is being processed until onTagWritten
 
+			processing_card = true;
 			NFCTag.BackgroundWrite(new NfcTag.BackgroundTerminated(onTagWritten));
 		}
 
@@ -578,7 +583,7 @@ namespace ValtaRen
 			// yName = -(216 - 50) / 2 - 50 = -133, so the block spans -133 to -83, and its centre
 			// is -108, which is -216 / 2.
 			float yName = -(CardWidth - singleLineHeight) / 2 - singleLineHeight;
-			float yTitle = yName + titleWidth.Height + spaceBetweenCenterLines;
+			float yTitle = yName + nameWidth.Height + spaceBetweenCenterLines;
 
 			// DRAW CENTERED LINES
 			e.Graphics.DrawString(name, nameFont, Brushes.Black, xName, yName);
@@ -753,9 +758,9 @@ namespace ValtaRen
 					// image is vertical
 					else if (picImg.Height > picImg.Width)
 					{
-						// A tall photo is pushed right by half the unused width, so its box still
-						// ends `border` from the right edge.
-						xImage = CardHeight - border - picImg.Width + ((picImg.Height - picImg.Width) / 2);
+						// A tall photo is pushed left by half the unused width, so it sits centred
+						// in the 75-wide box that ends `border` from the right edge.
+						xImage = CardHeight - border - picImg.Width - ((picImg.Height - picImg.Width) / 2);
 						yImage = -CardWidth + border;
 					}
 				}
@@ -772,10 +777,21 @@ namespace ValtaRen
 			// DRAW LEFT ALIGNED TEXT
 			e.Graphics.DrawString(company, classicFont, Brushes.Black, xCompany, yCompany);
 			e.HasMorePages = false;
+			nameFont.Dispose();
+			classicFont.Dispose();
+			contactFont.Dispose();
+			addressFont.Dispose();
+			if (picImg != null)
+				picImg.Dispose();
+			if (siroImg != null)
+				siroImg.Dispose();
 		}
 		
 		private void print()
 		{
+			// The handler is removed before it is added, so each page is drawn once however many
+			// cards the same document has printed.
+			docToPrint.PrintPage -= new PrintPageEventHandler(formatBusinessCard);
 			docToPrint.PrintPage += new PrintPageEventHandler(formatBusinessCard);
 			printDialog1.Document = docToPrint;
 			docToPrint.Print();
@@ -783,22 +799,37 @@ namespace ValtaRen
 
 			// This waits 20 s, then polls up to 40 times at 1 s intervals, about 60 s in all,
 			// which matches the timeout message. Any ReturnOk answer to "Rfv" counts as the
-			// printer being free again. The UI thread is blocked for the whole wait.
-			Thread.Sleep(check_printing_complete);
-			for (int i = 0; i < 40; i++)
+			// printer being free again. The wait runs on a background thread so the window keeps
+			// responding, and the card is being processed until it ends.
+			processing_card = true;
+			Thread wait = new Thread(delegate()
 			{
-				int returncode = iomem.send_command(Printer, "Rfv");
-				if (returncode == ReturnOk)
+				Thread.Sleep(check_printing_complete);
+				for (int i = 0; i < 40; i++)
 				{
-					// Once the printer answers, the next card is loaded. The encode-and-print
-					// cycle repeats until check_card_in_feeder fails.
-					take_another_card();
-					return;
+					int returncode = iomem.send_command(Printer, "Rfv");
+					if (returncode == ReturnOk)
+					{
+						// Once the printer answers, the next card is loaded. The encode-and-print
+						// cycle repeats until check_card_in_feeder fails.
+						BeginInvoke(new MethodInvoker(delegate()
+						{
+							processing_card = false;
+							take_another_card();
+						}));
+						return;
+					}
+					Thread.Sleep(1000);
 				}
-				Thread.Sleep(1000);
-			}
 
-			MessageBox.Show("No response from the printer after 60 seconds", "No response", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				BeginInvoke(new MethodInvoker(delegate()
+				{
+					processing_card = false;
+					MessageBox.Show("No response from the printer after 60 seconds", "No response", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}));
+			});
+			wait.IsBackground = true;
+			wait.Start();
 		}
 
 		
