@@ -38,9 +38,9 @@ namespace EVOLIS
         /// </summary>
         /// <param name="printerHandle">Handle returned by OpenPebble.</param>
         /// <param name="escapeCommand">The command to send.</param>
-        /// <param name="neededMore">Length of the command.</param>
+        /// <param name="commandLength">Length of the command.</param>
         [System.Runtime.InteropServices.DllImport("iomem.dll", EntryPoint = "_WritePebble@12", CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
-        public static extern bool WritePebble(IntPtr printerHandle, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPStr)]string escapeCommand, int neededMore);
+        public static extern bool WritePebble(IntPtr printerHandle, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPStr)]string escapeCommand, int commandLength);
 
         /// <summary>
         /// Retrieves the version of the library.
@@ -66,9 +66,9 @@ namespace EVOLIS
         /// Retrieves the status of the printer.
         /// </summary>
         /// <param name="printerHandle">Handle returned by OpenPebble.</param>
-        /// <param name="answerSize">Receives the status.</param>
+        /// <param name="status">Receives the status.</param>
         [System.Runtime.InteropServices.DllImport("iomem.dll", EntryPoint = "_GetStatusEvo@8", CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
-        public static extern bool GetStatusEvo(IntPtr printerHandle, ref uint answerSize);
+        public static extern bool GetStatusEvo(IntPtr printerHandle, ref uint status);
 
         /// <summary>
         /// These values are the documented return codes of send_command. ReturnOk is only the value
@@ -93,7 +93,7 @@ namespace EVOLIS
         {
             // The value stays 0 (ReturnOk) unless one of the write, read or allocation steps sets
             // a specific code. Only one code is ever reported.
-            int error = 0;
+            int error = ReturnOk;
 
             IntPtr printerHandle = IOMEM.OpenPebble(printer);
             // Nothing has been allocated or opened yet, so an early return here needs no cleanup.
