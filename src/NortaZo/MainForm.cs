@@ -8,7 +8,6 @@ using SpringCardNFC;
 using SpringCardPCSC;
 using SpringCardUtils;
 using System.Drawing.Printing;
-using NortaZo;
 
 namespace NortaZo {
 
@@ -137,14 +136,12 @@ namespace NortaZo {
             {
                 while (true)
                 {
-                    DialogResult res = printDialog1.ShowDialog();
-                    if (res == DialogResult.OK)
+                    if (printDialog1.ShowDialog() == DialogResult.OK)
                     {
                         setPrinter(printDialog1.PrinterSettings.PrinterName);
                         break;
                     }
-                    DialogResult r2 = MessageBox.Show("This program needs a printer to work. Please choose a printer or the program will end", "No printer", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
-                    if (r2 == DialogResult.Cancel)
+                    if (MessageBox.Show("This program needs a printer to work. Please choose a printer or the program will end", "No printer", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
                     {
                         CloseApplication();
                         return;
@@ -378,7 +375,7 @@ namespace NortaZo {
                 if(SCARD.Readers[i].Equals(reader.Name)) readerindex = i;
             }
             DesfireFormatForm dff = new DesfireFormatForm(readerindex);
-            DialogResult re = dff.ShowDialog();
+            dff.ShowDialog();
             // Only FORMAT_OK continues. The card is reconnected and recognized again, because its
             // structure changed during formatting.
             if(dff.resultat == FORMAT_OK) {
@@ -526,8 +523,7 @@ namespace NortaZo {
         /// the 340 length and y runs from 0 to -216 across the width.
         /// </summary>
         void formatBusinessCard(object sender, System.Drawing.Printing.PrintPageEventArgs e) {
-            SpringCardNFC.RtdVCard rtd = new SpringCardNFC.RtdVCard();
-            rtd = VCardControl.GetContentEx();
+            SpringCardNFC.RtdVCard rtd = VCardControl.GetContentEx();
 
             Font NameFont = new Font("Arial", 16, FontStyle.Regular);
             Font JobTitleFont = new Font("Arial", 14, FontStyle.Regular);
@@ -618,7 +614,7 @@ namespace NortaZo {
                     newHeight = base64img.Height / imageRatio;
                 }
 
-                img = new Bitmap((Image)base64img, new Size((Int32)newWidth, (Int32)newHeight));
+                img = new Bitmap(base64img, new Size((Int32)newWidth, (Int32)newHeight));
 
                 if(img != null) {
                     // Give Offset to insert picture in white border
@@ -729,8 +725,7 @@ namespace NortaZo {
             Thread wait = new Thread(delegate() {
                 Thread.Sleep(check_printing_complete);
                 for(int t = 0; t < 40; t += 1) {
-                    int retcode = IOMEM.send_command(Printer, "Rfv");
-                    if(retcode == ReturnOk) {
+                    if(IOMEM.send_command(Printer, "Rfv") == ReturnOk) {
                         this.BeginInvoke(new MethodInvoker(take_another_card));
                         return;
                     }
@@ -776,8 +771,8 @@ namespace NortaZo {
         }
 
         void FirmwareVersionToolStripMenuItemClick(object sender, EventArgs e) {
-            String tmp = IOMEM.get_printer_answer(this.Printer, "Rfv");
-            MessageBox.Show("Printer: " + this.Printer + "\r\nFirmware Version: " + tmp, "Version", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            String answer = IOMEM.get_printer_answer(this.Printer, "Rfv");
+            MessageBox.Show("Printer: " + this.Printer + "\r\nFirmware Version: " + answer, "Version", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         void CardInsertToolStripMenuItemClick(object sender, EventArgs e) {
@@ -809,14 +804,12 @@ namespace NortaZo {
         {
             while (true)
             {
-                DialogResult res = printDialog1.ShowDialog();
-                if (res == DialogResult.OK)
+                if (printDialog1.ShowDialog() == DialogResult.OK)
                 {
                     setPrinter(printDialog1.PrinterSettings.PrinterName);
                     break;
                 }
-                DialogResult r2 = MessageBox.Show("This program needs a printer to work. Please choose a printer or the program will end", "No printer", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
-                if(r2 == DialogResult.Cancel)
+                if(MessageBox.Show("This program needs a printer to work. Please choose a printer or the program will end", "No printer", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
                 {
                     CloseApplication();
                     return;
@@ -851,8 +844,7 @@ namespace NortaZo {
             AboutForm af = new AboutForm();
             FileVersionInfo iomemDLLVersion = FileVersionInfo.GetVersionInfo("iomem.dll");
             af.setIomemVersion(iomemDLLVersion.FileVersion);
-            String tmp = IOMEM.get_printer_answer(this.Printer, "Rfv");
-            af.setFirmWareVersion(tmp);
+            af.setFirmWareVersion(IOMEM.get_printer_answer(this.Printer, "Rfv"));
             af.ShowDialog();
             shade.Dispose();
             shade = null;
