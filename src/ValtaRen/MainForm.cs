@@ -133,7 +133,7 @@ namespace ValtaRen
 			}
 			// A non-zero return means the card was not positioned. The card is ejected so the
 			// transport is left empty.
-			if(position_card_under_encoder()!=0)
+			if(position_card_under_encoder() != ReturnOk)
 			{
 				MessageBox.Show("Error while loading card", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				if (!eject_card())
@@ -157,7 +157,7 @@ namespace ValtaRen
 				return;
 			}
 			
-			if (position_card_under_encoder() != 0)
+			if (position_card_under_encoder() != ReturnOk)
 			{
 				MessageBox.Show("Error while loading card", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				if (!eject_card())
@@ -550,7 +550,7 @@ namespace ValtaRen
 			// fields as they are now, not the record that was encoded.
 			NfcVCard card = new NfcVCard();
 			VCardControl.ToNfcCard(card);
-			float singleLineHeight; 
+			float blockHeight; 
 
 			// Create fonts.
 			Font nameFont = new Font("Arial", 16, FontStyle.Regular);
@@ -565,25 +565,25 @@ namespace ValtaRen
 
 			// PREPARE FIRST AND LAST NAME
 			string name = card.First_name + " " + card.Family_name.ToUpper();
-			SizeF nameWidth = e.Graphics.MeasureString(name, nameFont);
+			SizeF nameSize = e.Graphics.MeasureString(name, nameFont);
 
 			// PREPARE TITLE
 			string title = card.Title;
-			SizeF titleWidth = e.Graphics.MeasureString(title, classicFont);
+			SizeF titleSize = e.Graphics.MeasureString(title, classicFont);
 
 
 			// PREPARE COORDINATES (FULL CENTERED)
-			singleLineHeight = nameWidth.Height + titleWidth.Height + spaceBetweenCenterLines;
+			blockHeight = nameSize.Height + titleSize.Height + spaceBetweenCenterLines;
 
 			// This centres the text along the long side: (340 - width) / 2.
-			float xName = (CardHeight - nameWidth.Width) / 2;
-			float xTitle = (CardHeight - titleWidth.Width) / 2;
+			float xName = (CardHeight - nameSize.Width) / 2;
+			float xTitle = (CardHeight - titleSize.Width) / 2;
 
 			// This centres the name-and-title block across the card. With a block height of 50:
 			// yName = -(216 - 50) / 2 - 50 = -133, so the block spans -133 to -83, and its centre
 			// is -108, which is -216 / 2.
-			float yName = -(CardWidth - singleLineHeight) / 2 - singleLineHeight;
-			float yTitle = yName + nameWidth.Height + spaceBetweenCenterLines;
+			float yName = -(CardWidth - blockHeight) / 2 - blockHeight;
+			float yTitle = yName + nameSize.Height + spaceBetweenCenterLines;
 
 			// DRAW CENTERED LINES
 			e.Graphics.DrawString(name, nameFont, Brushes.Black, xName, yName);
@@ -593,7 +593,7 @@ namespace ValtaRen
 
 			// PREPARE COMPANY
 			string company = card.Company.ToUpper();
-			SizeF companyWidth = e.Graphics.MeasureString(company, classicFont);
+			SizeF companySize = e.Graphics.MeasureString(company, classicFont);
 
 
 
@@ -601,7 +601,7 @@ namespace ValtaRen
 			float xCompany = border;
 			// This centres the company line in the band between the top edge and the name block.
 			// With yName = -133 and a line height of 20: -216 + 83 / 2 - 10 = -184.5.
-			float yCompany = -CardWidth + (CardWidth + yName) / 2 - companyWidth.Height / 2;
+			float yCompany = -CardWidth + (CardWidth + yName) / 2 - companySize.Height / 2;
 
 
 
@@ -618,25 +618,25 @@ namespace ValtaRen
 				fax = "Fax: " + card.Fax;
 			}
 			string email = card.Email;
-			SizeF phoneWidth = e.Graphics.MeasureString(phone, contactFont);
-			SizeF faxWidth = e.Graphics.MeasureString(fax, contactFont);
-			SizeF emailWidth = e.Graphics.MeasureString(email, contactFont);
+			SizeF phoneSize = e.Graphics.MeasureString(phone, contactFont);
+			SizeF faxSize = e.Graphics.MeasureString(fax, contactFont);
+			SizeF emailSize = e.Graphics.MeasureString(email, contactFont);
 
 
 			// PREPARE COORDINATES (BOTTOM LEFT ALIGNED)
-			singleLineHeight = phoneWidth.Height + faxWidth.Height + emailWidth.Height + 2 * spaceBetweenContactLines; 
+			blockHeight = phoneSize.Height + faxSize.Height + emailSize.Height + 2 * spaceBetweenContactLines; 
 
 			float xPhone = border;
 			// The contact block is anchored `border` above the bottom edge, and each following
 			// line goes below the previous one. Phone and fax get a prefix only when they are
 			// non-empty.
-			float yPhone = -border - singleLineHeight;
+			float yPhone = -border - blockHeight;
 
 			float xFax = border;
-			float yFax = yPhone + phoneWidth.Height + spaceBetweenContactLines;
+			float yFax = yPhone + phoneSize.Height + spaceBetweenContactLines;
 
 			float xEmail = border;
-			float yEmail = yFax + faxWidth.Height + spaceBetweenContactLines;
+			float yEmail = yFax + faxSize.Height + spaceBetweenContactLines;
 
 			// DRAW BOTTOM LEFT ALIGNED LINES
 			e.Graphics.DrawString(phone, contactFont, Brushes.Black, xPhone, yPhone);
@@ -651,10 +651,10 @@ namespace ValtaRen
 			string adrLine4 = card.Pro_Country.ToUpper();
 
 			// MEASURE WIDTH OF EACH LINE
-			SizeF adrLine1Width = e.Graphics.MeasureString(adrLine1, addressFont);
-			SizeF adrLine2Width = e.Graphics.MeasureString(adrLine2, addressFont);
-			SizeF adrLine3Width = e.Graphics.MeasureString(adrLine3, addressFont);
-			SizeF adrLine4Width = e.Graphics.MeasureString(adrLine4, addressFont);
+			SizeF adrLine1Size = e.Graphics.MeasureString(adrLine1, addressFont);
+			SizeF adrLine2Size = e.Graphics.MeasureString(adrLine2, addressFont);
+			SizeF adrLine3Size = e.Graphics.MeasureString(adrLine3, addressFont);
+			SizeF adrLine4Size = e.Graphics.MeasureString(adrLine4, addressFont);
 
 
 			// DRAW BOTTOM RIGHT ALIGNED LINES
@@ -665,17 +665,17 @@ namespace ValtaRen
 			if (adrLine2.Equals(""))
 			{
 				// PREPARE COORDINATES
-				singleLineHeight = adrLine1Width.Height + adrLine3Width.Height + adrLine4Width.Height + 2 * spaceBetweenAddressLines;
+				blockHeight = adrLine1Size.Height + adrLine3Size.Height + adrLine4Size.Height + 2 * spaceBetweenAddressLines;
 
 				// Right-aligned: the line ends `border` short of the card's right edge.
-				xAdrLine1 = CardHeight - border - adrLine1Width.Width;
-				yAdrLine1 = -border - singleLineHeight;
+				xAdrLine1 = CardHeight - border - adrLine1Size.Width;
+				yAdrLine1 = -border - blockHeight;
 
-				xAdrLine3 = CardHeight - border - adrLine3Width.Width;
-				yAdrLine3 = yAdrLine1 + adrLine1Width.Height + spaceBetweenAddressLines;
+				xAdrLine3 = CardHeight - border - adrLine3Size.Width;
+				yAdrLine3 = yAdrLine1 + adrLine1Size.Height + spaceBetweenAddressLines;
 
-				xAdrLine4 = CardHeight - border - adrLine4Width.Width;
-				yAdrLine4 = yAdrLine3 + adrLine3Width.Height + spaceBetweenAddressLines;
+				xAdrLine4 = CardHeight - border - adrLine4Size.Width;
+				yAdrLine4 = yAdrLine3 + adrLine3Size.Height + spaceBetweenAddressLines;
 
 				// DRAW LINES
 				e.Graphics.DrawString(adrLine1, addressFont, Brushes.Black, xAdrLine1, yAdrLine1);
@@ -685,19 +685,19 @@ namespace ValtaRen
 			else // CASE 2 : ADDRESS HAS 4 LINES
 			{
 				// PREPARE COORDINATES
-				singleLineHeight = adrLine1Width.Height + adrLine2Width.Height + adrLine3Width.Height + adrLine4Width.Height + 3 * spaceBetweenAddressLines;
+				blockHeight = adrLine1Size.Height + adrLine2Size.Height + adrLine3Size.Height + adrLine4Size.Height + 3 * spaceBetweenAddressLines;
 
-				xAdrLine1 = CardHeight - border - adrLine1Width.Width;
-				yAdrLine1 = -border - singleLineHeight;
+				xAdrLine1 = CardHeight - border - adrLine1Size.Width;
+				yAdrLine1 = -border - blockHeight;
 
-				xAdrLine2 = CardHeight - border - adrLine2Width.Width;
-				yAdrLine2 = yAdrLine1 + adrLine1Width.Height + spaceBetweenAddressLines;
+				xAdrLine2 = CardHeight - border - adrLine2Size.Width;
+				yAdrLine2 = yAdrLine1 + adrLine1Size.Height + spaceBetweenAddressLines;
 
-				xAdrLine3 = CardHeight - border - adrLine3Width.Width;
-				yAdrLine3 = yAdrLine2 + adrLine2Width.Height + spaceBetweenAddressLines;
+				xAdrLine3 = CardHeight - border - adrLine3Size.Width;
+				yAdrLine3 = yAdrLine2 + adrLine2Size.Height + spaceBetweenAddressLines;
 
-				xAdrLine4 = CardHeight - border - adrLine4Width.Width;
-				yAdrLine4 = yAdrLine3 + adrLine3Width.Height + spaceBetweenAddressLines;
+				xAdrLine4 = CardHeight - border - adrLine4Size.Width;
+				yAdrLine4 = yAdrLine3 + adrLine3Size.Height + spaceBetweenAddressLines;
 
 				// DRAW LINES
 				e.Graphics.DrawString(adrLine1, addressFont, Brushes.Black, xAdrLine1, yAdrLine1);
@@ -707,13 +707,13 @@ namespace ValtaRen
 			}
 
 			// DISPLAY IMAGE IF THERE IS ONE
-			Image siroImg = VCardControl.Base64ToImage(card.get_photo());
+			Image base64Img = VCardControl.Base64ToImage(card.get_photo());
 			Image picImg = null;
 
 			float xImage = 0;
 			float yImage = 0;
 
-			if (siroImg != null)
+			if (base64Img != null)
 			{
 				float ratioW, ratioH;
 				int curWidth;
@@ -722,21 +722,21 @@ namespace ValtaRen
 				// This scales the photo to fit a 75 x 75 box, keeping its aspect ratio, by
 				// dividing by the larger ratio. A 300 x 150 photo gives ratioW 4 and ratioH 2, so
 				// it becomes 75 x 37.
-				ratioW = siroImg.Width / (float)imageSize;
-				ratioH = siroImg.Height / (float)imageSize;
+				ratioW = base64Img.Width / (float)imageSize;
+				ratioH = base64Img.Height / (float)imageSize;
 
 				if (ratioW < ratioH)
 				{
-					curWidth = (int)(siroImg.Width / ratioH);
-					curHeight = (int)(siroImg.Height / ratioH);
+					curWidth = (int)(base64Img.Width / ratioH);
+					curHeight = (int)(base64Img.Height / ratioH);
 				}
 				else
 				{
-					curWidth = (int)(siroImg.Width / ratioW);
-					curHeight = (int)(siroImg.Height / ratioW);
+					curWidth = (int)(base64Img.Width / ratioW);
+					curHeight = (int)(base64Img.Height / ratioW);
 				}
 
-				picImg = new Bitmap(siroImg, new Size(curWidth, curHeight));
+				picImg = new Bitmap(base64Img, new Size(curWidth, curHeight));
 
 				if (picImg != null)
 				{
@@ -767,7 +767,7 @@ namespace ValtaRen
 			}
 
 			// DRAW IMAGE
-			if (siroImg != null && picImg != null)
+			if (base64Img != null && picImg != null)
 			{
 				e.Graphics.DrawImage(picImg, (int)xImage, (int)yImage);
 			}
@@ -783,8 +783,8 @@ namespace ValtaRen
 			addressFont.Dispose();
 			if (picImg != null)
 				picImg.Dispose();
-			if (siroImg != null)
-				siroImg.Dispose();
+			if (base64Img != null)
+				base64Img.Dispose();
 		}
 		
 		private void print()
@@ -807,8 +807,7 @@ namespace ValtaRen
 				Thread.Sleep(check_printing_complete);
 				for (int i = 0; i < 40; i++)
 				{
-					int returncode = iomem.send_command(Printer, "Rfv");
-					if (returncode == ReturnOk)
+					if (iomem.send_command(Printer, "Rfv") == ReturnOk)
 					{
 						// Once the printer answers, the next card is loaded. The encode-and-print
 						// cycle repeats until check_card_in_feeder fails.
@@ -990,8 +989,7 @@ namespace ValtaRen
 			// Give the application informations
 			System.Diagnostics.FileVersionInfo versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo("iomem.dll");
 			aForm.setIomemVersion(versionInfo.FileVersion);
-			string answer = iomem.get_printer_answer(Printer, "Rfv");
-			aForm.setFirmWareVersion(answer);
+			aForm.setFirmWareVersion(iomem.get_printer_answer(Printer, "Rfv"));
 			aForm.ShowDialog();
 			shade.Dispose();
 			shade = null;
